@@ -1,0 +1,7 @@
+public enum AmmoType
+{
+    Light,
+    Medium,
+    Heavy,
+    Shells
+}
