@@ -153,8 +153,9 @@ public class GunLogic : NetworkBehaviour
     {
         if (!isLocalPlayer) return;
         Equip(slotIndex);
-        // Equipping a new weapon always turns the laser off on the client, whatever the synced
-        // laserOn value is.
+        // Equipping a new weapon always turns the laser off. laserOn is cleared too, or the new
+        // gun's RegisterGun would turn it back on from the synced value.
+        if (laserOn) LaserCommand();
         gunComponents.GetComponentInChildren<LaserScript>().LaserDisable();
     }
 
