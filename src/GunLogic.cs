@@ -16,7 +16,7 @@ public class GunLogic : NetworkBehaviour
     [Header("Audio")]
     AudioSource Shoot_Sound, Reload_Sound, Empty_Sound;
 
-    private int currentSlotIndex;
+    [SyncVar] private int currentSlotIndex;
 
     [SyncVar(hook = nameof(OnLaserStateChanged))] public bool laserOn;
     /// <summary>
@@ -191,9 +191,11 @@ public class GunLogic : NetworkBehaviour
     [Server]
     public void ServerEquip(int index) // Server-only authoritative logic
     {
-        // Stops any automatic fire coroutine first, so a burst cannot keep using the new gun's
-        // stats.
+        // Stops any automatic fire coroutine and pending reload first, so neither can go on with
+        // the new gun.
         StopShooting();
+        CancelInvoke(nameof(CompleteReload));
+        isReloading = false;
         CleanupFirePoint();
 
         // Validate and update

@@ -90,9 +90,9 @@ public class LevelGenerator : MonoBehaviour
 
                 if (newModule.Anchors == null || newModule.Anchors.Length == 0)
                 {
-                    // Destroy is deferred until the end of the frame, so rejected rooms stay in
-                    // the scene during this loop, but only PlacedRooms is used for overlap tests.
-                    Destroy(newRoom);
+                    // Destroyed at once, so the NavMesh bake after this loop does not see
+                    // rejected rooms.
+                    DestroyImmediate(newRoom);
                     continue; // try another candidate
                 }
 
@@ -118,7 +118,7 @@ public class LevelGenerator : MonoBehaviour
 
                 if (overlaps)
                 {
-                    Destroy(newRoom);
+                    DestroyImmediate(newRoom);
                     continue;
                 }
 

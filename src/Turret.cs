@@ -162,6 +162,8 @@ public class Turret : NetworkBehaviour
             {
                 if (hit.collider.gameObject.GetComponent<Actor>() == enemy)
                 {
+                    // A new target has no previous position, so no lead is taken from the old one.
+                    if (target != enemy) lastTargetPosition = null;
                     target = enemy;
 
                     return;

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using Unity.AI.Navigation;
 using UnityEngine;
 using Xunit;
 using static Host;
@@ -38,6 +41,23 @@ public class LevelTests
             .Select(y => Vector3.Dot(x.anchor.transform.forward, y.anchor.transform.forward))).ToList();
         Assert.True(joined.Count >= 2 * (rooms.Count - 1));
         Assert.All(joined, dot => Assert.Equal(-1, dot, 3));
+    }
+
+    [Fact]
+    public void TheBakeSeesNoRejectedRoom()
+    {
+        var scene = new Scene(42);
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Generate(scene);
+            scene.Level.GetComponent<NavMeshSurface>().BuildNavMesh();
+        }
+        finally { Console.SetOut(console); }
+        string[] bakes = log.ToString().Split('\n').Where(line => line.StartsWith("NavMeshSurface")).ToArray();
+        Assert.Equal(bakes[1], bakes[0]);
     }
 
     [Fact]

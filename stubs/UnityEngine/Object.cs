@@ -64,6 +64,8 @@ namespace UnityEngine
 
         /// <summary>Destroys the object at the end of the current frame.</summary>
         public static void Destroy(Object obj) => Engine.pendingDestroy.Add((GameObject)obj);
+
+        public static void DestroyImmediate(Object obj) => ((GameObject)obj).DestroyNow();
     }
 
     public class GameObject : Object
@@ -192,6 +194,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine coroutine) => Engine.coroutines.Remove(coroutine);
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
+
+        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
     }
 
     public class ScriptableObject : Object
