@@ -104,10 +104,9 @@ public class LevelGenerator : MonoBehaviour
                 float yaw = Vector3.SignedAngle(Vector3.ProjectOnPlane(newAnchor.transform.forward, Vector3.up).normalized, want, Vector3.up);
                 newRoom.transform.rotation = Quaternion.AngleAxis(yaw, Vector3.up) * newRoom.transform.rotation;
 
-                Vector3 before = newAnchor.transform.position;
                 // Translate after rotating so the chosen anchor lands exactly on the open anchor's
                 // position.
-                newRoom.transform.position += anchor.transform.position - before;
+                newRoom.transform.position += anchor.transform.position - newAnchor.transform.position;
 
                 // Shrinking both boxes by 0.01 per side lets rooms that share a wall touch without
                 // counting as an overlap.
@@ -127,10 +126,10 @@ public class LevelGenerator : MonoBehaviour
                 AvailableAnchors.RemoveAt(0);
 
                 // schedule new anchors
-                foreach (var newAnchorPair in newModule.Anchors)
+                foreach (var moduleAnchor in newModule.Anchors)
                 {
-                    if (newAnchorPair != newAnchor)
-                        AvailableAnchors.Add(newAnchorPair);
+                    if (moduleAnchor != newAnchor)
+                        AvailableAnchors.Add(moduleAnchor);
                 }
 
 
