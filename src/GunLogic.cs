@@ -400,10 +400,9 @@ public class GunLogic : NetworkBehaviour
         if (reserveAmmo <= 0 || ammoNeeded <= 0) return;
 
         isReloading = true;
-        float reloadTime = CurrentGun.Reload_Time;
 
         // Invoke  'CompleteReload' method after reload time has passed.
-        Invoke(nameof(CompleteReload), reloadTime);
+        Invoke(nameof(CompleteReload), CurrentGun.Reload_Time);
 
         Debug.Log("Reloading...");
     }
